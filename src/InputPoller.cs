@@ -65,9 +65,11 @@ namespace LaserWatchDriver
 
                     while (!_shuttingDown)
                     {
+                        // A failed read goes to the outer catch, which logs it and waits before the
+                        // next pullpoint, so a gateway that keeps failing reads is not flooded.
+                        Dictionary<string, dynamic> message = _connectionManager.GetMessage(pullpointId);
                         try
                         {
-                            Dictionary<string, dynamic> message = _connectionManager.GetMessage(pullpointId);
                             // A null message makes the pattern argument null, which throws and
                             // ends the inner loop, so a new pullpoint is created.
                             Match match = Regex.Match(message?["input"], regex, RegexOptions.IgnoreCase);
@@ -95,8 +97,8 @@ namespace LaserWatchDriver
                         }
                         catch (Exception)
                         {
-                            // Any read or handling error drops this pullpoint without logging or
-                            // delay; the outer loop creates the next one at once.
+                            // A handling error (no message, or one it can't use) drops this
+                            // pullpoint; the outer loop creates the next one at once.
                             break;
                         }
                         

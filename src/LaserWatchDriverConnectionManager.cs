@@ -50,6 +50,8 @@ namespace LaserWatchDriver
             _mac = components[1];
             _connected = _client.VerifyCredentials(_mac, _userName, _password.ToRawString());
 
+            // A poller left by an earlier failed Connect would poll on forever.
+            _inputPoller?.Stop();
             _inputPoller = new InputPoller(Container.EventManager, this);
             _inputPoller.Start();
         }

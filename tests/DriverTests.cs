@@ -54,6 +54,10 @@ namespace LaserWatchDriver.Tests
         [Fact]
         public void ConnectsPairsOnDetectionAndCloses()
         {
+            var events = new BlockingCollection<(string, Guid)>();
+            _container.EventManager.EventRaised += (deviceId, eventId) => events.Add((deviceId, eventId));
+            // A retry after a wrong password must not leave the first poller running.
+            _container.ConnectionManager.Connect(_uri, "admin", Secure("wrong"), null);
             _container.ConnectionManager.Connect(_uri, "admin", Secure("secret"), null);
             Assert.True(_container.ConnectionManager.IsConnected);
 
@@ -66,6 +70,10 @@ namespace LaserWatchDriver.Tests
 
             _container.ConnectionManager.Close();
             Assert.False(_container.ConnectionManager.IsConnected);
+            // Once the pending pullpoint wait is over, no poller takes input changes any more.
+            Thread.Sleep(3000);
+            _gateway.SetInput("di1", 1);
+            Assert.False(events.TryTake(out _, 2500));
         }
 
         [Fact]
