@@ -54,7 +54,7 @@ namespace LaserWatchDriver
         private void CommunicationThreadMainLoop()
         {
             // Matches "di" plus digits, case-insensitive, e.g. "di7" gives zone 7.
-            var regex = @"^di(\d+)$";
+            var inputPattern = @"^di(\d+)$";
             while (!_shuttingDown)
             {
                 try
@@ -72,26 +72,26 @@ namespace LaserWatchDriver
                         {
                             // A null message makes the pattern argument null, which throws and
                             // ends the inner loop, so a new pullpoint is created.
-                            Match match = Regex.Match(message?["input"], regex, RegexOptions.IgnoreCase);
+                            Match match = Regex.Match(message?["input"], inputPattern, RegexOptions.IgnoreCase);
                             if (message != null && match != null && match.Success)
                             {
                                 // State 1 means active; any other value reports deactivated.
-                                Guid event1 = (int)message["state"] == 1 ? EventId.InputActivated : EventId.InputDeactivated;
-                                int idx = int.Parse(match.Groups[1].Value);
+                                Guid eventId = (int)message["state"] == 1 ? EventId.InputActivated : EventId.InputDeactivated;
+                                int zone = int.Parse(match.Groups[1].Value);
                                 // Numbers outside 1..20, such as "di0" or "di21", throw here and
                                 // also restart the pullpoint.
-                                Guid dev = Constants.InputIds[idx - 1];
-                                _eventManager.NewEvent(dev.ToString(), event1);
+                                Guid deviceId = Constants.InputIds[zone - 1];
+                                _eventManager.NewEvent(deviceId.ToString(), eventId);
                             }
                             else if (message != null && message?["input"] == "refpoint")
                             {
-                                Guid event1 = (int)message["state"] == 1 ? EventId.InputActivated : EventId.InputDeactivated;
-                                _eventManager.NewEvent(Constants.ReferencePointId.ToString(), event1);
+                                Guid eventId = (int)message["state"] == 1 ? EventId.InputActivated : EventId.InputDeactivated;
+                                _eventManager.NewEvent(Constants.ReferencePointId.ToString(), eventId);
                             }
                             else if (message != null && message?["input"] == "wa")
                             {
-                                Guid event1 = (int)message["state"] == 1 ? EventId.InputActivated : EventId.InputDeactivated;
-                                _eventManager.NewEvent(Constants.WeatherAlarmId.ToString(), event1);
+                                Guid eventId = (int)message["state"] == 1 ? EventId.InputActivated : EventId.InputDeactivated;
+                                _eventManager.NewEvent(Constants.WeatherAlarmId.ToString(), eventId);
                             }
 
                         }
