@@ -48,12 +48,12 @@ namespace LaserWatchDriver
 
             var driverInfo = Container.Definition.DriverInfo;
             // Only one product is defined, so the first entry is the product this driver reports.
-            var productDefinitionDefinitions = driverInfo.SupportedProducts.FirstOrDefault();
+            var productDefinition = driverInfo.SupportedProducts.FirstOrDefault();
             var mac = Container.ConnectionManager.Mac;
             return new ProductInformation
             {  
-                ProductId = productDefinitionDefinitions.Id,
-                ProductName = productDefinitionDefinitions.Name,
+                ProductId = productDefinition.Id,
+                ProductName = productDefinition.Name,
                 ProductVersion = driverInfo.Version,
                 MacAddress = mac,
                 FirmwareVersion = _firmwareVersion,
