@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Threading;
 using VideoOS.Platform.DriverFramework.Definitions;
@@ -37,9 +36,9 @@ namespace LaserWatchDriver
             {
                 return new Thread(CommunicationThreadMainLoop)
                 {
-                    Name = string.Format(CultureInfo.InvariantCulture, "LaserWatchDriver driver listener thread for input events"),
+                    Name = "LaserWatchDriver driver listener thread for input events",
                 };
-            }, System.Threading.LazyThreadSafetyMode.ExecutionAndPublication);
+            }, LazyThreadSafetyMode.ExecutionAndPublication);
             _listenerThread.Value.Start();
         }
 
@@ -120,10 +119,8 @@ namespace LaserWatchDriver
         {
             foreach (var receivedEvent in events)
             {
-                {
-                    var action = GetAction(receivedEvent);
-                    action?.Invoke(receivedEvent);
-                }
+                var action = GetAction(receivedEvent);
+                action?.Invoke(receivedEvent);
             }
         }
 
