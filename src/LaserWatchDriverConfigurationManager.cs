@@ -21,7 +21,7 @@ namespace LaserWatchDriver
         private const string _firmwareVersion = "1.8";
         private const string _hardwareName = "LaserWatch sensor";
 
-        private LaserWatchDriverContainer Container => (base.Container as LaserWatchDriverContainer);
+        private new LaserWatchDriverContainer Container => (base.Container as LaserWatchDriverContainer);
 
         public LaserWatchDriverConfigurationManager(LaserWatchDriverContainer container)
             : base(container)

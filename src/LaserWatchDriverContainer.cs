@@ -13,7 +13,7 @@ namespace LaserWatchDriver
         /// Typed view of the base connection manager, used by the configuration manager and poller
         /// owner.
         /// </summary>
-        public LaserWatchDriverConnectionManager ConnectionManager => (base.ConnectionManager as LaserWatchDriverConnectionManager);
+        public new LaserWatchDriverConnectionManager ConnectionManager => (base.ConnectionManager as LaserWatchDriverConnectionManager);
         public LaserWatchDriverContainer(DriverDefinition definition)
                     : base(definition)
         {
